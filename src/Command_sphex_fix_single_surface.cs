@@ -1,0 +1,20 @@
+using Rhino;
+using Rhino.Commands;
+using Rhino.Geometry;
+using Rhino.Input;
+using Rhino.Input.Custom;
+
+public class Command_sphex_fix_single_surface : BrirelioCommand
+{
+    public override string EnglishName
+    {
+        get { return "sphex_fix_single_surface"; }
+    }
+
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode) {
+        // The action name drops the "sphex_" prefix of the command name; success is returned
+        // regardless of the outcome.
+        excecute_named_command("fix_single_surface", doc);
+        return Result.Success;
+    }
+}
