@@ -74,7 +74,7 @@ my_code = '''
 '''
 try:
     mymodule = imp.new_module('{1}')
-    exec my_code in mymodule.__dict__
+    exec(my_code, mymodule.__dict__)
     sys.modules['{1}'] = mymodule
     import {1}
 except Exception as e:

@@ -106,6 +106,8 @@ namespace velviRix
             // Creating PythonGlue sets PythonGlue.Instance, which the inspector needs. The Python
             // modules themselves load lazily on the first command.
             new PythonGlue();
+            register();
+            RhinoApp.Idle += ShowPanelOnce;
             return LoadReturnCode.Success;
         }
     }
