@@ -85,7 +85,7 @@ static class Program
             case Mesh mesh: return "mesh, " + mesh.Vertices.Count + " vertices, " + mesh.Faces.Count + " faces" + (mesh.VertexColors.Count > 0 ? ", coloured" : "");
             case Rhino.Geometry.Point point: return "point " + point.Location;
             case PolylineCurve curve: return "polyline, " + curve.PointCount + " points";
-            case Grasshopper.Kernel.Types.IGH_Goo goo: return Describe(goo.ScriptVariable());
+            case Grasshopper.Kernel.Types.IGH_Goo goo: return goo.ScriptVariable() is GeometryBase geometry ? Describe(geometry) : goo.ToString();
             default: return value?.ToString();
         }
     }
@@ -156,9 +156,9 @@ static class Program
         GH_Component field = Place("sphe_Field"), vectorField = Place("sphe_VectorField"), single = Place("sphe_Single"),
             solid = Place("sphe_Solid"), project = Place("sphe_Project"), boundary = Place("sphe_Boundary"),
             cavity = Place("sphe_Cavity"), detail = Place("sphe_Detail"), compute = Place("sphe_Compute");
-        Set(field, "p", points);
+        Set(field, "p", options.ContainsKey("values") ? points : new List<object>());
         Set(field, "v", Option("values", s => (object)Double(s)));
-        Set(vectorField, "p", points);
+        Set(vectorField, "p", options.ContainsKey("vectors") ? points : new List<object>());
         Set(vectorField, "v", Option("vectors", s => { var x = s.Split(',').Select(Double).ToArray(); return new Vector3d(x[0], x[1], x[2]); }, ';'));
         Set(single, "env", Named("env"));
         Set(single, "dfe", Named("dfenv"));

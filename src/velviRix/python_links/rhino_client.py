@@ -87,10 +87,12 @@ def compute(project_info, single_info, solid_info, outputs):
 
 def compute_async(project_info, single_info, solid_info, outputs, info_callback, final_callback):
     """Computes on a worker thread; info_callback and final_callback (with the result) run on the UI thread."""
+    def on_ui_thread(callback, value):
+        Rhino.RhinoApp.InvokeOnUiThread(System.Action[object](lambda v: callback(v)), value)
+
     def work():
-        Rhino.RhinoApp.InvokeOnUiThread(System.Action[object](info_callback), msg("computing"))
-        result = compute(project_info, single_info, solid_info, outputs)
-        Rhino.RhinoApp.InvokeOnUiThread(System.Action[object](final_callback), result)
+        on_ui_thread(info_callback, msg("computing"))
+        on_ui_thread(final_callback, compute(project_info, single_info, solid_info, outputs))
     thread = System.Threading.Thread(System.Threading.ThreadStart(work))
     thread.IsBackground = True
     thread.Start()
