@@ -104,7 +104,7 @@ namespace velviRix
         protected override LoadReturnCode OnLoad(ref string errorMessage)
         {
             // Creating PythonGlue sets PythonGlue.Instance, which the inspector needs. The Python
-            // modules themselves load lazily on the first command.
+            // modules themselves load lazily, on the first command or when the panel first shows.
             new PythonGlue();
             register();
             RhinoApp.Idle += ShowPanelOnce;

@@ -1,7 +1,6 @@
 """What the Brirelio Inspector panel shows: the current project's objects with their roles and values. While the panel
 is shown it is written again whenever the project has changed, when the host is idle."""
 import Rhino
-import design_gui
 from cmd_helpers import get_doc, current_project, project_objects
 from sph_utils import msg, NL
 
