@@ -123,14 +123,7 @@ public class ComponentTests : HostTest
     {
         int computes = 0, bakes = 0;
         var attributes = new ButtonUIAttributes2(new ProjectSettings(), "Compute", "Bake", () => computes++, () => bakes++);
-        attributes.PerformLayout();
-        var canvas = new GH_Canvas();
-        void Click(float fromBottom)
-        {
-            var at = new PointF(attributes.Bounds.X + attributes.Bounds.Width / 2, attributes.Bounds.Bottom - fromBottom);
-            Assert.Equal(GH_ObjectResponse.Capture, attributes.RespondToMouseDown(canvas, new GH_CanvasMouseEvent(at, MouseButtons.Left)));
-            attributes.RespondToMouseUp(canvas, new GH_CanvasMouseEvent(at, MouseButtons.Left));
-        }
+        void Click(float fromBottom) => Assert.Equal(GH_ObjectResponse.Capture, HostTest.Click(attributes, fromBottom));
         Click(40);
         Assert.Equal(1, computes);
         Click(15);

@@ -84,15 +84,6 @@ public class ComputeTests : HostTest
         return (document, compute);
     }
 
-    static void Click(GH_Component component, float fromBottom)
-    {
-        component.Attributes.PerformLayout();
-        RectangleF bounds = component.Attributes.Bounds;
-        var at = new PointF(bounds.X + bounds.Width / 2, bounds.Bottom - fromBottom);
-        component.Attributes.RespondToMouseDown(new GH_Canvas(), new GH_CanvasMouseEvent(at, MouseButtons.Left));
-        component.Attributes.RespondToMouseUp(new GH_Canvas(), new GH_CanvasMouseEvent(at, MouseButtons.Left));
-    }
-
     static void WaitForResult(GH_Component compute)
     {
         var watch = Stopwatch.StartNew();
@@ -112,13 +103,13 @@ public class ComputeTests : HostTest
     {
         SetKey();
         var (document, compute) = Definition(new Computation(), "03");
-        Click(compute, 40);
+        Click(compute.Attributes, 40);
         Assert.Null(Output(compute, 0));
         WaitForResult(compute);
         Assert.Contains("outputs halfspace_front, single", (string)Output(compute, 0));
         Assert.IsType<Mesh>(Output(compute, 1));
         Assert.IsType<Mesh>(Output(compute, 3));
-        Click(compute, 15);
+        Click(compute.Attributes, 15);
         Assert.Equal(new[] { "halfspace_front", "single" }, OnLayer("project_name::results::part_name").Select(o => o.Attributes.Name));
     }
 
@@ -140,9 +131,9 @@ public class ComputeTests : HostTest
     {
         SetKey();
         var (document, compute) = Definition(new ComputationOld(), "0");
-        Click(compute, 40);
+        Click(compute.Attributes, 40);
         WaitForResult(compute);
-        Click(compute, 15);
+        Click(compute.Attributes, 15);
         Assert.Single(OnLayer("project_name::results::part_name"));
     }
 
@@ -150,10 +141,10 @@ public class ComputeTests : HostTest
     public void AnErrorAnswerShowsAsTheComponentsErrorAndBakeHasNothing()
     {
         var (document, compute) = Definition(new Computation(), "0");
-        Click(compute, 40);
+        Click(compute.Attributes, 40);
         WaitForResult(compute);
         Assert.Contains("(401): an API key is required", compute.RuntimeMessages(GH_RuntimeMessageLevel.Error).Single());
-        Click(compute, 15);
+        Click(compute.Attributes, 15);
         Assert.Contains("Nothing to bake: compute first.", compute.RuntimeMessages(GH_RuntimeMessageLevel.Warning));
     }
 }

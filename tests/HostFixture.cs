@@ -1,5 +1,10 @@
 using System;
 using System.Diagnostics;
+using System.Drawing;
+using System.Windows.Forms;
+using Grasshopper.GUI;
+using Grasshopper.GUI.Canvas;
+using Grasshopper.Kernel.Attributes;
 using System.IO;
 using System.Linq;
 using Grasshopper.Kernel;
@@ -116,6 +121,17 @@ public abstract class HostTest
     }
 
     protected static void SetKey() => Run("sphe_set_api_key", "test-key");
+
+    /// <summary>Mouse down and up at the middle of the attributes, fromBottom above their bottom edge; returns the
+    /// mouse-down response.</summary>
+    protected static GH_ObjectResponse Click(GH_ComponentAttributes attributes, float fromBottom)
+    {
+        attributes.PerformLayout();
+        var at = new PointF(attributes.Bounds.X + attributes.Bounds.Width / 2, attributes.Bounds.Bottom - fromBottom);
+        GH_ObjectResponse response = attributes.RespondToMouseDown(new GH_Canvas(), new GH_CanvasMouseEvent(at, MouseButtons.Left));
+        attributes.RespondToMouseUp(new GH_Canvas(), new GH_CanvasMouseEvent(at, MouseButtons.Left));
+        return response;
+    }
 
     protected static IGH_Param Input(GH_Component component, string nickname) => component.Params.Input.First(p => p.NickName == nickname);
 }
