@@ -46,7 +46,7 @@ namespace Grasshopper.GUI.Canvas
 {
     public enum GH_CanvasChannel { Groups, Wires, Objects, Overlay }
     public enum GH_ObjectResponse { Ignore, Capture, Release, Handled }
-    public enum GH_Palette { Normal, Black, White, Grey }
+    public enum GH_Palette { Normal, Black, White }
 
     public class GH_Canvas
     {

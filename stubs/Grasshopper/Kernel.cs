@@ -191,7 +191,6 @@ namespace Grasshopper.Kernel
         protected abstract void SolveInstance(IGH_DataAccess DA);
         public virtual void CreateAttributes() => m_attributes = new GH_ComponentAttributes(this);
         public virtual void DrawViewportWires(IGH_PreviewArgs args) { }
-        public GH_Document OnPingDocument() => Document;
 
         public void AddRuntimeMessage(GH_RuntimeMessageLevel level, string text) =>
             messages.Add(new KeyValuePair<GH_RuntimeMessageLevel, string>(level, text));

@@ -193,12 +193,7 @@ namespace Rhino.DocObjects
     {
         readonly RhinoObject rhinoObject;
         public ObjRef(RhinoObject rhinoObject) { this.rhinoObject = rhinoObject; }
-        public Guid ObjectId => rhinoObject.Id;
         public RhinoObject Object() => rhinoObject;
-        public GeometryBase Geometry() => rhinoObject.Geometry;
-        public Mesh Mesh() => rhinoObject.Geometry as Mesh;
-        public Curve Curve() => rhinoObject.Geometry as Curve;
-        public Point Point() => rhinoObject.Geometry as Point;
     }
 }
 
