@@ -191,8 +191,8 @@ static class Program
         }
         else
         {
-            Click(compute, canvas, bounds.Bottom - 40, "Compute");
-            for (int wait = 0; wait < 1200 && compute.Params.Output[0].VolatileDataCount == 0
+            bool started = Click(compute, canvas, bounds.Bottom - 40, "Compute");
+            for (int wait = 0; started && wait < 1200 && compute.Params.Output[0].VolatileDataCount == 0
                  && compute.RuntimeMessages(GH_RuntimeMessageLevel.Error).Count == 0; wait++)
             {
                 Thread.Sleep(100);
@@ -218,13 +218,23 @@ static class Program
         return 0;
     }
 
-    /// <summary>Mouse down and up in the middle of a button, as a user clicks it.</summary>
-    static void Click(GH_Component component, GH_Canvas canvas, float y, string button)
+    /// <summary>Mouse down and up in the middle of a button, as a user clicks it; what the click throws is printed, as
+    /// Rhino's UI reports it, and the run goes on.</summary>
+    static bool Click(GH_Component component, GH_Canvas canvas, float y, string button)
     {
         Console.WriteLine("Click " + button);
         var at = new PointF(component.Attributes.Bounds.X + component.Attributes.Bounds.Width / 2, y);
-        component.Attributes.RespondToMouseDown(canvas, new GH_CanvasMouseEvent(at, MouseButtons.Left));
-        component.Attributes.RespondToMouseUp(canvas, new GH_CanvasMouseEvent(at, MouseButtons.Left));
+        try
+        {
+            component.Attributes.RespondToMouseDown(canvas, new GH_CanvasMouseEvent(at, MouseButtons.Left));
+            component.Attributes.RespondToMouseUp(canvas, new GH_CanvasMouseEvent(at, MouseButtons.Left));
+            return true;
+        }
+        catch (Exception e)
+        {
+            Console.WriteLine(e);
+            return false;
+        }
     }
 
     static void Print(GH_Document document)

@@ -45,13 +45,15 @@ public class ComponentTests : HostTest
     }
 
     [Fact]
-    public void FieldSpreadsOneValueOverAllPointsAndThrowsOnMismatchedCounts()
+    public void FieldSpreadsOneValueOverAllPointsAndShowsItsErrorOnMismatchedCounts()
     {
         var points = new object[] { new Point3d(0, 0, 0), new Point3d(1, 0, 0), new Point3d(2, 0, 0) };
         var field = Solve(new BrirelioField(), ("p", points), ("v", new object[] { 4.0 }));
         Assert.Equal(new List<double> { 4, 4, 4 }, field["values"]);
         Assert.Equal(3, ((List<Point3d>)field["points"]).Count);
-        Assert.Throws<Exception>(() => Solve(new BrirelioField(), ("p", points), ("v", new object[] { 1.0, 2.0 })));
+        var mismatched = new BrirelioField();
+        Assert.Null(Solve(mismatched, ("p", points), ("v", new object[] { 1.0, 2.0 })));
+        Assert.Contains("Eiter values has to have same size as points or it has only one value", mismatched.RuntimeMessages(GH_RuntimeMessageLevel.Error));
     }
 
     [Fact]

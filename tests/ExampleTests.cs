@@ -45,4 +45,29 @@ public class ExampleTests : HostTest
         Assert.Contains("Baked project_name::results::part_name solid", output);
         Assert.True(File.Exists(png));
     }
+
+    static string WithObj(string arguments, string obj)
+    {
+        string file = Path.Combine(Path.GetTempPath(), "velviRix_test.obj");
+        File.WriteAllText(file, obj);
+        return Start("grasshopper " + file + " " + arguments, "");
+    }
+
+    [Fact]
+    public void GrasshopperModeSendsEveryBoundaryMeshOfOneComponent()
+    {
+        SetKey();
+        string output = WithObj("outputs=1", File.ReadAllText(Obj) + "o boundary\nv 0 0 1\nv 1 0 1\nv 0 1 1\nf 17 18 19\n");
+        Assert.Contains("2 boundaries", output);
+        Assert.Contains("Baked project_name::results::part_name solid", output);
+    }
+
+    [Fact]
+    public void GrasshopperModeShowsAFailedSolveAsErrorAndReportsAThrowingClick()
+    {
+        string output = WithObj("values=1,2,3", File.ReadAllText(Obj).Replace("o env", "o envelope"));
+        Assert.Contains("sphe_Field:\n  Error: Eiter values has to have same size as points or it has only one value", output);
+        Assert.Contains("Click Compute\nSystem.Collections.Generic.KeyNotFoundException", output);
+        Assert.Contains("Saved sphe_Compute.png", output);
+    }
 }

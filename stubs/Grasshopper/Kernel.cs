@@ -1,8 +1,8 @@
 // Stand-in for Grasshopper's kernel (Grasshopper cannot be had here): goo, data trees, parameters with wires and set
-// values, components with runtime messages, and a document whose plain solver solves each component once from its
-// inputs' wired or set data, in wiring order, passing results downstream. ExpireSolution(true) during a solve
-// re-solves once that solve has ended. Only what the plug-in's C# uses, and what the example host uses to play
-// Grasshopper (AddObject, AddSource, SetPersistentData, NewSolution).
+// values, components with runtime messages, and a document whose plain solver solves each component from its inputs'
+// wired or set data (once per item of its item inputs), in wiring order, passing results downstream.
+// ExpireSolution(true) during a solve re-solves once that solve has ended. Only what the plug-in's C# uses, and what
+// the example host uses to play Grasshopper (AddObject, AddSource, SetPersistentData, NewSolution).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -207,13 +207,22 @@ namespace Grasshopper.Kernel
         /// <summary>Nothing is on screen here, so there is nothing to redraw.</summary>
         public void OnDisplayExpired(bool redraw) { }
 
-        /// <summary>Solves once from the inputs' wired or set data; results go to the output parameters.</summary>
+        /// <summary>Solves once per item of the longest item input (a shorter one repeats its last item; list inputs are
+        /// whole each time), appending each run's results to the outputs. A run that throws shows its message as an
+        /// Error and outputs nothing.</summary>
         public void ComputeData()
         {
             ClearRuntimeMessages();
             foreach (Param_GenericObject input in Params.Input) input.Collect();
             foreach (Param_GenericObject output in Params.Output) output.Data = new GH_Structure<IGH_Goo>();
-            SolveInstance(new DataAccess(this));
+            int runs = Params.Input.Where(p => p.Access == GH_ParamAccess.item).Select(p => p.VolatileDataCount).DefaultIfEmpty(1).Max();
+            for (int run = 0; run < Math.Max(runs, 1); run++)
+            {
+                var access = new DataAccess(this, run);
+                try { SolveInstance(access); }
+                catch (Exception e) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, e.Message); continue; }
+                foreach (var result in access.Results) ((Param_GenericObject)Params.Output[result.Key]).Data.Append(result.Value);
+            }
         }
 
         internal static IGH_Goo ToGoo(object value) => value as IGH_Goo ?? new GH_ObjectWrapper(value);
@@ -261,7 +270,9 @@ namespace Grasshopper.Kernel
         class DataAccess : IGH_DataAccess
         {
             readonly GH_Component component;
-            public DataAccess(GH_Component component) { this.component = component; }
+            readonly int run;
+            public DataAccess(GH_Component component, int run) { this.component = component; this.run = run; }
+            public List<KeyValuePair<int, IGH_Goo>> Results { get; } = new List<KeyValuePair<int, IGH_Goo>>();
 
             IEnumerable<IGH_Goo> Input(int index) => component.Params.Input[index].VolatileData.AllData(true);
 
@@ -278,7 +289,7 @@ namespace Grasshopper.Kernel
 
             public bool GetData<T>(int index, ref T destination)
             {
-                IGH_Goo goo = Input(index).FirstOrDefault();
+                IGH_Goo goo = Input(index).Take(run + 1).LastOrDefault();
                 if (goo == null || !Convert(goo, out T value)) return false;
                 destination = value;
                 return true;
@@ -301,13 +312,13 @@ namespace Grasshopper.Kernel
             public bool SetData(int paramIndex, object data)
             {
                 if (data == null) return false;
-                ((Param_GenericObject)component.Params.Output[paramIndex]).Data.Append(ToGoo(data));
+                Results.Add(new KeyValuePair<int, IGH_Goo>(paramIndex, ToGoo(data)));
                 return true;
             }
         }
     }
 
-    /// <summary>A canvas of components; NewSolution solves each once, upstream components first.</summary>
+    /// <summary>A canvas of components; NewSolution solves each, upstream components first.</summary>
     public class GH_Document
     {
         bool solving, expiredDuringSolve;
