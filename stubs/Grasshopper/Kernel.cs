@@ -215,8 +215,8 @@ namespace Grasshopper.Kernel
             ClearRuntimeMessages();
             foreach (Param_GenericObject input in Params.Input) input.Collect();
             foreach (Param_GenericObject output in Params.Output) output.Data = new GH_Structure<IGH_Goo>();
-            int runs = Params.Input.Where(p => p.Access == GH_ParamAccess.item).Select(p => p.VolatileDataCount).DefaultIfEmpty(1).Max();
-            for (int run = 0; run < Math.Max(runs, 1); run++)
+            int runs = Math.Max(1, Params.Input.Where(p => p.Access == GH_ParamAccess.item).Select(p => p.VolatileDataCount).DefaultIfEmpty().Max());
+            for (int run = 0; run < runs; run++)
             {
                 var access = new DataAccess(this, run);
                 try { SolveInstance(access); }
