@@ -54,6 +54,8 @@ public class ComponentTests : HostTest
         var mismatched = new BrirelioField();
         Assert.Null(Solve(mismatched, ("p", points), ("v", new object[] { 1.0, 2.0 })));
         Assert.Contains("Eiter values has to have same size as points or it has only one value", mismatched.RuntimeMessages(GH_RuntimeMessageLevel.Error));
+        Assert.Null(Solve(new BrirelioField(), ("p", points)));
+        Assert.Null(Solve(new BrirelioVectorField(), ("p", points)));
     }
 
     [Fact]
@@ -132,6 +134,10 @@ public class ComponentTests : HostTest
         Click(40);
         Assert.Equal((1, 0), (computes, bakes));
         attributes.stop_action();
+        GH_CanvasMouseEvent At(float fromBottom) => new GH_CanvasMouseEvent(new PointF(attributes.Bounds.X + attributes.Bounds.Width / 2, attributes.Bounds.Bottom - fromBottom), MouseButtons.Left);
+        attributes.RespondToMouseDown(new GH_Canvas(), At(40));
+        attributes.RespondToMouseUp(new GH_Canvas(), At(100));
+        attributes.RespondToMouseUp(new GH_Canvas(), At(40));
         Click(15);
         Assert.Equal((1, 1), (computes, bakes));
     }

@@ -68,6 +68,7 @@ public class ExampleTests : HostTest
         string output = WithObj("values=1,2,3", File.ReadAllText(Obj).Replace("o env", "o envelope"));
         Assert.Contains("sphe_Field:\n  Error: Eiter values has to have same size as points or it has only one value", output);
         Assert.Contains("Click Compute\nSystem.Collections.Generic.KeyNotFoundException", output);
+        Assert.Contains("Click Bake\nNothing to bake: compute first.", output);
         Assert.Contains("Saved sphe_Compute.png", output);
     }
 }

@@ -153,6 +153,11 @@ namespace CustomUI
 
             // Render button text
             graphics.DrawString(buttonText, GH_FontServer.Standard, ButtonColours.AnnotationTextBright, buttonBounds, GH_TextRenderingConstants.CenterCenter);
+            roundedPath.Dispose();
+            normalColor.Dispose();
+            mouseOverColor.Dispose();
+            mouseDownColor.Dispose();
+            darkenedBorderPen.Dispose();
         }
 
         /// <summary>
@@ -220,9 +225,10 @@ namespace CustomUI
                     if (mouseDown1)
                     {
                         // start_action is called before the handler, so the handler may call
-                        // stop_action itself, either before it returns or later.
+                        // stop_action itself, either before it returns or later. A handler that throws
+                        // has the buttons released here.
                         start_action();
-                        action1();
+                        try { action1(); } catch { stop_action(); throw; }
                         return GH_ObjectResponse.Ignore; // Handled the event
                     }
                 }
@@ -231,11 +237,15 @@ namespace CustomUI
                     if (mouseDown2)
                     {
                         start_action();
-                        action2();
+                        try { action2(); } catch { stop_action(); throw; }
                         return GH_ObjectResponse.Ignore; // Handled the event
                     }
                 }
             }
+            // A release that runs no action ends the press, so the button is drawn released again.
+            mouseDown1 = false;
+            mouseDown2 = false;
+            Owner.OnDisplayExpired(false);
             return base.RespondToMouseUp(sender, e);// Call the base method for default behavior
         }
 
@@ -248,6 +258,7 @@ namespace CustomUI
             if (ButtonBounds1.Contains(e.CanvasLocation))
             {
                 mouseOver1 = true;
+                mouseOver2 = false;
                 Owner.OnDisplayExpired(false);
                 sender.Cursor = Cursors.Hand; // Set the cursor to a pointing hand
                 return GH_ObjectResponse.Handled; // Handled the event
@@ -255,6 +266,7 @@ namespace CustomUI
             if (ButtonBounds2.Contains(e.CanvasLocation))
             {
                 mouseOver2 = true;
+                mouseOver1 = false;
                 Owner.OnDisplayExpired(false);
                 sender.Cursor = Cursors.Hand; // Set the cursor to a pointing hand
                 return GH_ObjectResponse.Handled; // Handled the event

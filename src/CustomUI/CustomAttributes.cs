@@ -87,8 +87,7 @@ namespace CustomUI
                 SampleFewSwatch.Dispose();
 
                 GH_Capsule SampleSomeSwatch = GH_Capsule.CreateCapsule(SamplesSomeBounds, GH_Palette.Black);
-                // The middle row is disposed without being rendered, so only the top and bottom
-                // rows are visible.
+                SampleSomeSwatch.Render(graphics, Selected, comp.Locked, comp.Hidden);
                 SampleSomeSwatch.Dispose();
                 GH_Capsule SampleManySwatch = GH_Capsule.CreateCapsule(SamplesManyBounds, GH_Palette.White);
                 SampleManySwatch.Render(graphics, Selected, comp.Locked, comp.Hidden);

@@ -29,14 +29,14 @@ namespace velviRix
             Dictionary<string, object> dict = new Dictionary<string, object>();
 
             List<Vector3d> valueList = new List<Vector3d>();
-            // Values are read before points, but neither order nor emptiness is checked here; an
-            // empty value list passes through unchanged.
+            // Values are read before points, but their order is not checked here.
             DA.GetDataList(1, valueList);
             List<Point3d> pointList = new List<Point3d>();
             DA.GetDataList(0, pointList);
-            // Only a single value may differ in count from the points; any other mismatch aborts
-            // the solve with an exception instead of producing a partial field.
-            if (valueList.Count > 1 && valueList.Count != pointList.Count)
+            // Only a single value may differ in count from the points; any other mismatch, points
+            // without values included, aborts the solve with an exception instead of producing a
+            // partial field.
+            if (valueList.Count != 1 && valueList.Count != pointList.Count)
             {
                 throw (new Exception("Eiter values has to have same size as points or it has only one value"));
             }
@@ -78,9 +78,8 @@ namespace velviRix
                             for (var i = 0; i < pointsList.Count; i++)
                             {
                                 // Indexes both lists by point position; SolveInstance keeps them
-                                // the same length except when there are several values and zero or
-                                // one point, or one value and no points, so this loop assumes that
-                                // pairing holds.
+                                // the same length except for one value with no points, so this
+                                // loop assumes that pairing holds.
                                 args.Display.DrawDot(pointsList[i], valuesList[i].ToString());
                             }
                         }

@@ -69,7 +69,7 @@ sph_utils.init_messages_from_string(r'''{0}''')";
             // later scripts can import it by name. Errors here are printed by Python and not
             // thrown to C#.
             string str_module = @"import sys,imp
-my_code = '''
+my_code = r'''
 {0}
 '''
 try:

@@ -283,13 +283,13 @@ namespace velviRix
 
 
         /// <summary>
-        /// Shows progress text as a remark and re-solves the component so SolveInstance republishes
-        /// whatever is in _outputData.
+        /// Re-solves the component so SolveInstance republishes whatever is in _outputData, then shows
+        /// progress text as a remark, which the re-solve would otherwise clear.
         /// </summary>
         public void info_callback(string what)
         {
-            AddRuntimeMessage(GH_RuntimeMessageLevel.Remark, what);
             ExpireSolution(true);
+            AddRuntimeMessage(GH_RuntimeMessageLevel.Remark, what);
         }
 
         /// <summary>
@@ -507,13 +507,12 @@ namespace velviRix
             List<Point3d> pts = new List<Point3d>();
             DA.GetDataList(0, pts);
             // Values must either match the points one-to-one or be a single value. For example 3
-            // points with 1 value becomes [v, v, v]; 3 points with 2 values throws.
-            if (nums.Count > 1 && nums.Count != pts.Count)
+            // points with 1 value becomes [v, v, v]; 3 points with 2 or no values throws.
+            if (nums.Count != 1 && nums.Count != pts.Count)
             {
                 throw new Exception("Eiter values has to have same size as points or it has only one value");
             }
-            // With no values or no points, nothing is expanded and the lists are stored as they
-            // are.
+            // With no points, nothing is expanded and the lists are stored as they are.
             if (nums.Count == 1 && pts.Count > 1)
             {
                 nums = Enumerable.Repeat(nums[0], pts.Count).ToList();

@@ -57,10 +57,11 @@ namespace velviRix
         // Callback function for INFO from brirelio_server
         public void info_callback(string what)
         {
-            // Each info message from the engine is shown as a remark and re-solves the node, so
-            // SolveInstance picks up whatever has landed in _outputData so far.
-            AddRuntimeMessage(GH_RuntimeMessageLevel.Remark, what);
+            // Each info message from the engine re-solves the node, so SolveInstance picks up
+            // whatever has landed in _outputData so far, and is then shown as a remark, which the
+            // re-solve would otherwise clear.
             this.ExpireSolution(true);
+            AddRuntimeMessage(GH_RuntimeMessageLevel.Remark, what);
         }
 
         // Finialiize callback

@@ -1,7 +1,7 @@
 """Messages: every text the back end shows comes from messages.csv, by key."""
 import Rhino
 
-NL = chr(10)
+NL = "\n"
 MESSAGES = {}
 
 
