@@ -134,10 +134,9 @@ public class ComponentTests : HostTest
         Click(40);
         Assert.Equal((1, 0), (computes, bakes));
         attributes.stop_action();
-        GH_CanvasMouseEvent At(float fromBottom) => new GH_CanvasMouseEvent(new PointF(attributes.Bounds.X + attributes.Bounds.Width / 2, attributes.Bounds.Bottom - fromBottom), MouseButtons.Left);
-        attributes.RespondToMouseDown(new GH_Canvas(), At(40));
-        attributes.RespondToMouseUp(new GH_Canvas(), At(100));
-        attributes.RespondToMouseUp(new GH_Canvas(), At(40));
+        attributes.RespondToMouseDown(new GH_Canvas(), At(attributes, 40));
+        attributes.RespondToMouseUp(new GH_Canvas(), At(attributes, 100));
+        attributes.RespondToMouseUp(new GH_Canvas(), At(attributes, 40));
         Click(15);
         Assert.Equal((1, 1), (computes, bakes));
     }

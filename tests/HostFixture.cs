@@ -127,11 +127,14 @@ public abstract class HostTest
     protected static GH_ObjectResponse Click(GH_ComponentAttributes attributes, float fromBottom)
     {
         attributes.PerformLayout();
-        var at = new PointF(attributes.Bounds.X + attributes.Bounds.Width / 2, attributes.Bounds.Bottom - fromBottom);
-        GH_ObjectResponse response = attributes.RespondToMouseDown(new GH_Canvas(), new GH_CanvasMouseEvent(at, MouseButtons.Left));
-        attributes.RespondToMouseUp(new GH_Canvas(), new GH_CanvasMouseEvent(at, MouseButtons.Left));
+        GH_ObjectResponse response = attributes.RespondToMouseDown(new GH_Canvas(), At(attributes, fromBottom));
+        attributes.RespondToMouseUp(new GH_Canvas(), At(attributes, fromBottom));
         return response;
     }
+
+    /// <summary>A left-button event at the middle of the attributes, fromBottom above their bottom edge.</summary>
+    protected static GH_CanvasMouseEvent At(GH_ComponentAttributes attributes, float fromBottom) =>
+        new GH_CanvasMouseEvent(new PointF(attributes.Bounds.X + attributes.Bounds.Width / 2, attributes.Bounds.Bottom - fromBottom), MouseButtons.Left);
 
     protected static IGH_Param Input(GH_Component component, string nickname) => component.Params.Input.First(p => p.NickName == nickname);
 }

@@ -242,10 +242,8 @@ namespace CustomUI
                     }
                 }
             }
-            // A release that runs no action ends the press, so the button is drawn released again.
-            mouseDown1 = false;
-            mouseDown2 = false;
-            Owner.OnDisplayExpired(false);
+            // A release that runs no action ends the press; stop_action draws both buttons released.
+            stop_action();
             return base.RespondToMouseUp(sender, e);// Call the base method for default behavior
         }
 
