@@ -49,31 +49,31 @@ namespace velviRix
             // When an input supplies no data, GetData leaves the variable unchanged, so the value
             // in the local variable would be stored as is.
             DA.GetData(1, ref front_back);
-            state.Add("front_back", (object)front_back);
+            state.Add("front_back", front_back);
 
             // One variable is reused for the four numbers; each stored value is boxed at Add time,
             // so reuse does not affect earlier entries.
             double value = 0;
             DA.GetData(2, ref value);
-            state.Add("hull_thickness", (object)value);
+            state.Add("hull_thickness", value);
             DA.GetData(3, ref value);
-            state.Add("target_thickness", (object)value);
+            state.Add("target_thickness", value);
             DA.GetData(4, ref value);
-            state.Add("blend_distance", (object)value);
+            state.Add("blend_distance", value);
             DA.GetData(5, ref value);
-            state.Add("blend_exponent", (object)value);
+            state.Add("blend_exponent", value);
 
             bool boolean = true;
             DA.GetData(6, ref boolean);
-            state.Add("hull_handle_naked_edges", (object)boolean);
+            state.Add("hull_handle_naked_edges", boolean);
             DA.GetData(7, ref boolean);
-            state.Add("hull_normal_negative_only", (object)boolean);
+            state.Add("hull_normal_negative_only", boolean);
 
             // The mesh is read last; if no mesh arrives, the new empty Mesh created here is what
             // gets stored.
             Mesh mesh = new Mesh();
             DA.GetData(0, ref mesh);
-            state.Add("mesh", (object)mesh);
+            state.Add("mesh", mesh);
 
 
             DA.SetData(0, new DictionaryGoo(state));

@@ -43,11 +43,11 @@ namespace velviRix
             // The input index matches the registration order: 0 is the mesh and 1 is the front or
             // back flag.
             DA.GetData(1, ref boolean);
-            state.Add("front_space", (object)boolean);
+            state.Add("front_space", boolean);
 
             Mesh mesh = new Mesh();
             DA.GetData(0, ref mesh);
-            state.Add("mesh", (object)mesh);
+            state.Add("mesh", mesh);
 
 
             DA.SetData(0, new DictionaryGoo(state));

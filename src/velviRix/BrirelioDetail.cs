@@ -44,24 +44,24 @@ namespace velviRix
              bool boolean = false;
              
              DA.GetData(1, ref boolean);
-             state.Add("subtract", (object)boolean);
+             state.Add("subtract", boolean);
 
              double value = 0;
              // One variable is reused for inputs 2 to 4; each value is boxed when added, so later
              // reads do not alter stored entries.
              DA.GetData(2, ref value);
-             state.Add("target_thickness", (object)value);
+             state.Add("target_thickness", value);
              DA.GetData(3, ref value);
-             state.Add("blend_distance", (object)value);
+             state.Add("blend_distance", value);
              DA.GetData(4, ref value);
-             state.Add("blend_exponent", (object)value);
+             state.Add("blend_exponent", value);
 
              Mesh mesh = new Mesh();
              // Unlike the other modifier components, a missing mesh stops here with an error and
              // no output, so nothing incomplete is passed downstream.
              if (!DA.GetData(0, ref mesh)) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error,"Mesh is required"); return; }
 
-             state.Add("mesh", (object)mesh);
+             state.Add("mesh", mesh);
 
              DA.SetData(0, new DictionaryGoo(state));
     }
