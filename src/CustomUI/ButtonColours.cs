@@ -37,8 +37,7 @@ namespace CustomUI
         /// </summary>
         public static Color WhiteOverlay(Color original, double ratio)
         {
-            Color white = new Color();
-            white = Color.White;
+            Color white = Color.White;
             return Color.FromArgb(255,
                 (int)(ratio * white.R + (1 - ratio) * original.R),
                 (int)(ratio * white.G + (1 - ratio) * original.G),

@@ -100,12 +100,10 @@ namespace velviRix
 
             // Surface bias and cavities are optional; an empty tree is flattened and stored like
             // any other, not left out of the dictionary.
-            list = new List<DictionaryGoo>();
             DA.GetDataTree(3, out data);
             list = Helpers.flatten_tree(data);
             _dict["surface_bias"] = list;
 
-            list = new List<DictionaryGoo>();
             DA.GetDataTree(4, out data);
             list = Helpers.flatten_tree(data);
             _dict["cavities"] = list;
@@ -161,7 +159,6 @@ namespace velviRix
         protected override void SolveInstance(IGH_DataAccess DA)
         {
             var _dict = new Dictionary<string, object>();
-            var _dict_goo = new DictionaryGoo(new Dictionary<string, object>());
             List<DictionaryGoo> list;
 
             // Every field input is stored under its key even when empty, so downstream code can
@@ -170,13 +167,11 @@ namespace velviRix
             DA.GetDataTree(0, out data);
             list = Helpers.flatten_tree(data);
             _dict["thickness"] = list;
-            list = new List<DictionaryGoo>();
 
             DA.GetDataTree(1, out data);
             list = Helpers.flatten_tree(data);
             _dict["boundaries"] = list;
 
-            list = new List<DictionaryGoo>();
             DA.GetDataTree(2, out data);
             list = Helpers.flatten_tree(data);
             _dict["details"] = list;

@@ -22,8 +22,7 @@ namespace velviRix
                 using (var bitmap = new System.Drawing.Bitmap(path))
                 {
                     // Convert the bitmap to an icon
-                    System.Drawing.Icon icon = System.Drawing.Icon.FromHandle(bitmap.GetHicon());
-                    return icon;
+                    return System.Drawing.Icon.FromHandle(bitmap.GetHicon());
                 }
             }
             catch (Exception ex)
