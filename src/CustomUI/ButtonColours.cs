@@ -24,7 +24,7 @@ namespace CustomUI
         /// A 32% blend toward white. Red, for example, is 0.32*255 + 0.68*129 = 169.32, which
         /// truncates to 169.
         /// </summary>
-        public static Brush ClickedButtonColour => new SolidBrush(WhiteOverlay(Primary, 0.32));
+        public static Brush ClickedButtonColour => new SolidBrush(Primary_light);
         /// <summary>
         /// A 4% blend toward black gives a slightly darker hover fill. Red is 0.96*129 = 123.84,
         /// which truncates to 123.

@@ -424,10 +424,10 @@ namespace velviRix
             _inputData["solid_info"] = _dict;
 
             // Default "0" requests only the Single output when the Outputs input is empty.
-            string tmp = "0";
-            DA.GetData(3, ref tmp);
+            string outputs = "0";
+            DA.GetData(3, ref outputs);
 
-            _inputData["outputs"] = tmp;
+            _inputData["outputs"] = outputs;
 
             bool triggered = false;
             DA.GetData(4, ref triggered);

@@ -50,7 +50,7 @@ namespace velviRix
 
         public void register(bool inspector = false)
         {
-            ///<inspector>Registers a panel with Rhino.</inspector>
+            // Registers a panel with Rhino.
 
             var assembly = System.Reflection.Assembly.GetExecutingAssembly();
 
